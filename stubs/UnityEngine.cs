@@ -63,7 +63,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Engine.toDestroy.Add(obj as GameObject ?? ((Component) obj).gameObject);
+            Engine.toDestroy.Add((GameObject) obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
