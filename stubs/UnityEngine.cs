@@ -532,7 +532,7 @@ namespace UnityEngine
 
         private static bool Runs(Behaviour b)
         {
-            return b.gameObject.inScene && !b.gameObject.destroyed && b.gameObject.activeInHierarchy && b.enabled;
+            return b.gameObject.activeInHierarchy && b.enabled;
         }
 
         /// <summary>
