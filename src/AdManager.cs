@@ -15,13 +15,15 @@ public class AdManager : MonoBehaviour
     /// </summary>
     private void Awake()
 	{
-        // Only the first instance is stored in Ins and kept across scene loads; later instances
-        // never replace it.
+        // Only the first instance is stored in Ins and kept across scene loads; a later instance,
+        // laid out when the scene is loaded again, is destroyed before its Start can run.
         if (Ins == null)
         {
             Ins = this;
             DontDestroyOnLoad(this);
         }
+        else
+            Destroy(gameObject);
     }
     #endregion
 
@@ -65,9 +67,11 @@ public class AdManager : MonoBehaviour
         {
             // Hiện lên Ad và load lại cho câu sau
             interstitial.Show();
-            // A new load starts right after showing, so the next ShowFull call can find an ad
-            // ready. The same InterstitialAd object is reused, so the failure handler from Start
-            // stays attached.
+            // A shown InterstitialAd loads no other ad, so a new one is made and loaded right after
+            // showing, with the failure handler from Start, and the next ShowFull call can find an
+            // ad ready.
+            interstitial = new InterstitialAd(AdmobFull);
+            interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
             RequestInterstitial();
         }
         else

@@ -687,6 +687,7 @@ public class Game : MonoBehaviour
         numLinesCleared = 0;
         levelCheck = 0;
         level.text = "0";
+        timeCount = 40;
         SpawnNextTetromino();
     }
 

@@ -19,6 +19,9 @@ public class Home : MonoBehaviour
 
     public void NormalModeButton()
     {
+        // A second tap while the InGame scene loads neither loads it again nor changes the mode.
+        if (async != null)
+            return;
         SoundManager.Ins.PlaySingle(SoundManager.SoundType.Button);
         GameModeSelected = Game.GameMode.Normal;
         StartCoroutine(LoadScene());
@@ -26,6 +29,8 @@ public class Home : MonoBehaviour
 
     public void TimeModeButton()
     {
+        if (async != null)
+            return;
         SoundManager.Ins.PlaySingle(SoundManager.SoundType.Button);
         GameModeSelected = Game.GameMode.Time;
         StartCoroutine(LoadScene());

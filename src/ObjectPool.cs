@@ -96,7 +96,8 @@ public class ObjectPool : MonoBehaviour
     {
         for (int i = 0; i < pool.Count; i++)
         {
-            pool[i].SetActive(false);
+            if (pool[i] != null)
+                pool[i].SetActive(false);
         }
     }
 }

@@ -11,12 +11,15 @@ public class SoundManager : MonoBehaviour
 
     private void Awake()
     {
-        // Only the first instance is stored in Ins and kept across scene loads.
+        // Only the first instance is stored in Ins and kept across scene loads; a later one is
+        // destroyed.
         if (Ins == null)
         {
             Ins = this;
             DontDestroyOnLoad(this);
         }
+        else
+            Destroy(gameObject);
     }
     #endregion
 

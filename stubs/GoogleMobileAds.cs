@@ -73,21 +73,27 @@ namespace GoogleMobileAds.Api
         }
     }
 
+    /// <summary>
+    /// One use, as in the SDK: once shown, it is never loaded again.
+    /// </summary>
     public class InterstitialAd : Ad
     {
+        private bool shown;
+
         public InterstitialAd(string adUnitId) : base("interstitial", adUnitId)
         {
         }
 
         public bool IsLoaded()
         {
-            return loaded;
+            return loaded && !shown;
         }
 
         public override void Show()
         {
-            base.Show();
-            loaded = false;
+            if (!shown)
+                base.Show();
+            shown = true;
         }
     }
 }

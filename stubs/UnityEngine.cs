@@ -548,7 +548,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: Start where due, Update, the coroutines, then the destroys and a pending scene load.
+        /// One frame: Start where due, Update, the coroutines, then a pending scene load and the destroys,
+        /// so an object destroyed in Awake while a scene is laid out never starts.
         /// </summary>
         public static void Frame(float deltaTime)
         {
@@ -580,10 +581,6 @@ namespace UnityEngine
                 }
             }
 
-            foreach (GameObject go in toDestroy.ToList())
-                DestroyNow(go);
-            toDestroy.Clear();
-
             if (sceneToLoad != null)
             {
                 sceneName = sceneToLoad;
@@ -592,6 +589,10 @@ namespace UnityEngine
                     DestroyNow(go);
                 sceneLoader(sceneName);
             }
+
+            foreach (GameObject go in toDestroy.ToList())
+                DestroyNow(go);
+            toDestroy.Clear();
         }
 
         private static void DestroyNow(GameObject go)

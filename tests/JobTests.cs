@@ -434,6 +434,8 @@ public class JobTests : IDisposable
         Assert.DoesNotContain(Game.grid.Cast<Transform>(), t => t != null);
         Click("Normal");
         Assert.Equal("InGame", Engine.sceneName);
+        // Home's second AdManager is gone before its Start: no second banner or analytics start.
+        Assert.DoesNotContain("Analytics started", Printed());
     }
 
     [Fact]
