@@ -482,7 +482,7 @@ public class Game : MonoBehaviour
             nextTetromino = (GameObject)Instantiate(Resources.Load(GetRandomTetromino(), typeof(GameObject)), 
                 Vector3.zero, Quaternion.identity);
             nextTetromino.transform.SetParent(talbeTetro);
-            nextTetromino.transform.localPosition = (Vector2) (new Vector2(0, gridHeight * stepCell - 2 * stepCell));
+            nextTetromino.transform.localPosition = new Vector2(0, gridHeight * stepCell - 2 * stepCell);
             nextTetromino.transform.localScale = Vector3.one;
             tetrominoScript = nextTetromino.GetComponent<Tetromino>();
 

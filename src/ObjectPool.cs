@@ -26,7 +26,7 @@ public class ObjectPool : MonoBehaviour
 
     GameObject CreateObject()
     {
-        GameObject obj = (GameObject) Instantiate(pooledObject);
+        GameObject obj = Instantiate(pooledObject);
         if (parent != null)
         {
             obj.transform.parent = parent;

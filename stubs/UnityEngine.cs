@@ -54,6 +54,11 @@ namespace UnityEngine
             return clone;
         }
 
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T) Instantiate((Object) original);
+        }
+
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             GameObject clone = (GameObject) Instantiate(original);
