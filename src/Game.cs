@@ -201,22 +201,22 @@ public class Game : MonoBehaviour
     /// </summary>
     private void PushUp()
     {
-        GameObject[] random = new GameObject[gridWidth];
+        GameObject[] newMinos = new GameObject[gridWidth];
         int total = Random.Range(gridWidth - 7, gridWidth - 3);
         // Picks of an already filled column are skipped; total never exceeds 8 of 12 columns, so
         // the loop always ends.
         while (true)
         {
-            int rand = Random.Range(0, gridWidth);
-            if (random[rand] == null)
+            int column = Random.Range(0, gridWidth);
+            if (newMinos[column] == null)
             {
-                random[rand] = (GameObject) Instantiate(Resources.Load(GetRandomMino(), typeof(GameObject)),
+                newMinos[column] = (GameObject) Instantiate(Resources.Load(GetRandomMino(), typeof(GameObject)),
                     Vector3.zero, Quaternion.identity);
-                random[rand].transform.SetParent(talbeTetro);
-                random[rand].transform.localScale = Vector3.one;
+                newMinos[column].transform.SetParent(talbeTetro);
+                newMinos[column].transform.localScale = Vector3.one;
                 // Local y 0 is row 0, so the new minos already sit where MoveAllRowUp leaves the
                 // gap.
-                random[rand].transform.localPosition = new Vector3(-6 * stepCell + rand * stepCell, 0);
+                newMinos[column].transform.localPosition = new Vector3(-6 * stepCell + column * stepCell, 0);
 
                 total--;
             }
@@ -230,8 +230,8 @@ public class Game : MonoBehaviour
 
         for (int i = 0; i < gridWidth; i++)
         {
-            if (random[i] != null)
-                grid[i, 0] = random[i].transform;
+            if (newMinos[i] != null)
+                grid[i, 0] = newMinos[i].transform;
         }
     }
 
@@ -328,9 +328,9 @@ public class Game : MonoBehaviour
     {
         for (int x = 0; x < gridWidth; x++)
         {
-            GameObject temp = particlePool.Obtain();
-            temp.transform.position = grid[x, y].position;
-            temp.SetActive(true);
+            GameObject particle = particlePool.Obtain();
+            particle.transform.position = grid[x, y].position;
+            particle.SetActive(true);
             Destroy(grid[x, y].gameObject);
             grid[x, y] = null;
         }
@@ -459,7 +459,7 @@ public class Game : MonoBehaviour
         }
     }
 
-    public Transform GetTrasformAtGridPosition(Vector2 pos)
+    public Transform GetTransformAtGridPosition(Vector2 pos)
     {
         // Cells above the top row read as empty.
         if (pos.y > gridHeight - 1)
@@ -635,10 +635,10 @@ public class Game : MonoBehaviour
         ClearEventTrigger();
         isGameOver = true;
         // get current high score
-        int highScore = PlayerPrefs.GetInt(Home.GameModeSelected == Game.GameMode.Normal ? NormalHighScore : TimeHighScore);
+        int savedHighScore = PlayerPrefs.GetInt(Home.GameModeSelected == Game.GameMode.Normal ? NormalHighScore : TimeHighScore);
 
         // save new score as highscore if it beats the original high score
-        if (highScore < currentScore)
+        if (savedHighScore < currentScore)
         {
             PlayerPrefs.SetInt(Home.GameModeSelected == Game.GameMode.Normal ? NormalHighScore : TimeHighScore, currentScore);
         }
@@ -695,14 +695,14 @@ public class Game : MonoBehaviour
     {
         // Sends a fresh pointer-up to each EventTrigger on objects tagged ButtonMove, firing their
         // release handlers.
-        GameObject[] temps = GameObject.FindGameObjectsWithTag("ButtonMove");
-        var eventSystemTemp = FindObjectOfType<EventSystem>();
-        for (int i = 0; i < temps.Length; i++)
+        GameObject[] moveButtons = GameObject.FindGameObjectsWithTag("ButtonMove");
+        var eventSystem = FindObjectOfType<EventSystem>();
+        for (int i = 0; i < moveButtons.Length; i++)
         {
-            var trigger = temps[i].GetComponent<EventTrigger>();
-            var entry = new PointerEventData(eventSystemTemp);
-            entry.Reset();
-            trigger.OnPointerUp(entry);
+            var trigger = moveButtons[i].GetComponent<EventTrigger>();
+            var eventData = new PointerEventData(eventSystem);
+            eventData.Reset();
+            trigger.OnPointerUp(eventData);
         }
     }
 

@@ -95,7 +95,7 @@ public class Tetromino : MonoBehaviour
 
     /// <summary>
     /// Every mino's cell, computed as Game.UpdateGrid does, is inside the grid and empty or this
-    /// piece's own. Inside is checked first, since GetTrasformAtGridPosition indexes the grid.
+    /// piece's own. Inside is checked first, since GetTransformAtGridPosition indexes the grid.
     /// </summary>
     private bool IsValidPosition()
     {
@@ -108,7 +108,7 @@ public class Tetromino : MonoBehaviour
             if (!game.CheckIsInsideGrid(pos))
                 return false;
 
-            Transform cell = game.GetTrasformAtGridPosition(pos);
+            Transform cell = game.GetTransformAtGridPosition(pos);
             if (cell != null && cell.parent != transform)
                 return false;
         }
