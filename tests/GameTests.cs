@@ -12,17 +12,17 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/jobs.md, then the rules they rest on. Each test starts at the Home scene
-/// as the start program lays it out, presses its buttons as the start program does and runs frames of
-/// 0.125 s.
+/// One test for each thing the player does, then the rules they rest on. Each test starts at the
+/// Home scene as the start program lays it out, presses its buttons as the start program does and
+/// runs frames of 0.125 s.
 /// </summary>
-public class JobTests : IDisposable
+public class GameTests : IDisposable
 {
     private const float Frame = 0.125f;
     private readonly StringWriter output = new StringWriter();
     private readonly TextWriter console = Console.Out;
 
-    public JobTests()
+    public GameTests()
     {
         PlayerPrefs.file = Path.Combine(Path.GetTempPath(), "brickgame-tests-prefs.txt");
         File.Delete(PlayerPrefs.file);
